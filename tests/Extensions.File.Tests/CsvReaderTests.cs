@@ -85,6 +85,18 @@ namespace BRASATEC.Extensions.File.Tests
         }
 
         [Fact]
+        public void SeekToBeginReadsTheHeaderAgain()
+        {
+            using (var reader = new CsvFileReader(Write(People), true))
+            {
+                reader.ToList();
+                reader.SeekToBegin();
+                Assert.Equal(new[] { "name", "age" }, reader.ColumnLabels);
+                Assert.Equal(new[] { "ann", "31" }, reader.ReadRecord());
+            }
+        }
+
+        [Fact]
         public void NumericReaderFindsTheHeader()
         {
             using (var reader = new NumericCsvFileReader(Write(People), CultureInfo.InvariantCulture))

@@ -56,6 +56,12 @@ namespace BRASATEC.Files.Readers.Csv
                     {
                         HasHeaderRecord = wasHeaderRecord
                     }, false);
+
+                if (wasHeaderRecord)
+                {
+                    Reader.Read();
+                    Reader.ReadHeader();
+                }
             }
         }
     }
