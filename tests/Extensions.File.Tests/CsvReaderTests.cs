@@ -116,11 +116,13 @@ namespace BRASATEC.Extensions.File.Tests
         [Fact]
         public void NumericReaderLabelsColumnsOfANumericFirstRow()
         {
-            using (var reader = new NumericCsvFileReader(Write("1,2.5\n3,4\n"), CultureInfo.InvariantCulture))
+            CsvFileReader reader = new NumericCsvFileReader(Write("1,2.5\n3,4\n"), CultureInfo.InvariantCulture);
+            using (reader)
             {
-                Assert.False(reader.HasHeader);
+                Assert.False(((NumericCsvFileReader)reader).HasHeader);
                 Assert.Equal(new[] { "Column 1", "Column 2" }, reader.ColumnLabels);
-                Assert.Equal(new[] { "1", "2.5" }, reader.ReadRecord());
+                Assert.Equal(2, reader.ColumnCount);
+                Assert.Equal(new Dictionary<string, string> { ["Column 1"] = "1", ["Column 2"] = "2.5" }, reader.ReadRecordAsDictionary());
                 Assert.Equal(new[] { "3", "4" }, reader.ReadRecord());
             }
         }

@@ -47,7 +47,7 @@ namespace BRASATEC.Files.Readers.Csv
             }
         }
 
-        public string[] ColumnLabels
+        public virtual string[] ColumnLabels
         {
             get { return Reader.HeaderRecord; }
         }

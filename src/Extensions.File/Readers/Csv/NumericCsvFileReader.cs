@@ -19,7 +19,7 @@ namespace BRASATEC.Files.Readers.Csv
     {
         public bool HasHeader { get; private set; }
 
-        public string[] ColumnLabels { get; private set; }
+        public override string[] ColumnLabels { get; }
 
         public NumericCsvFileReader(string file, CultureInfo locale, params int[] columnsWithAlphanumeric)
         {
