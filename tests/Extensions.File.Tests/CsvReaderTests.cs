@@ -4,6 +4,7 @@ using System.Globalization;
 using System.IO;
 using System.Linq;
 using BRASATEC.Files.Readers.Csv;
+using CsvHelper;
 using Xunit;
 
 namespace BRASATEC.Extensions.File.Tests
@@ -34,6 +35,14 @@ namespace BRASATEC.Extensions.File.Tests
             using (var reader = new CsvStreamReader(new StringReader(People)))
             {
                 Assert.Equal(new[] { "name", "age" }, reader.ReadRecord());
+            }
+
+            foreach (var read in new Func<CsvStreamReader, object>[] { r => r.ToList(), r => r.ReadRecordAsDictionary() })
+            {
+                using (var reader = new CsvStreamReader(new StringReader("name\n\"b\"o\n"), true))
+                {
+                    Assert.Throws<BadDataException>(() => read(reader));
+                }
             }
         }
 
@@ -110,6 +119,11 @@ namespace BRASATEC.Extensions.File.Tests
             {
                 Assert.False(reader.HasHeader);
                 Assert.Equal(new[] { "id", "1" }, reader.ReadRecord());
+            }
+
+            using (var reader = new NumericCsvFileReader(Write("2.000,5;3\n4;5\n"), new CultureInfo("de-DE")))
+            {
+                Assert.False(reader.HasHeader);
             }
         }
 

@@ -84,7 +84,7 @@ namespace BRASATEC.Files.Readers.Csv
             }
             catch
             {
-                return null;
+                throw;
             }
         }
 
@@ -115,7 +115,7 @@ namespace BRASATEC.Files.Readers.Csv
             }
             catch
             {
-                return null;
+                throw;
             }
         }
 

@@ -52,7 +52,7 @@ namespace BRASATEC.Files.Readers.Csv
 
                     double parsedNumeric;
                     if (!String.IsNullOrWhiteSpace(firstRow[i]) &&
-                        !double.TryParse(firstRow[i], out parsedNumeric))
+                        !double.TryParse(firstRow[i], NumberStyles.Float | NumberStyles.AllowThousands, locale, out parsedNumeric))
                     {
                         hasHeader = true;
                     }
