@@ -20,9 +20,7 @@ namespace BRASATEC.Files.Readers.Csv
                 csv.Read();
                 csv.ReadHeader();
 
-                var row = csv.HeaderRecord;
-
-                return row;
+                return csv.HeaderRecord;
             }
         }
     }
