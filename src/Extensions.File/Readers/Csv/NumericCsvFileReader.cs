@@ -47,7 +47,7 @@ namespace BRASATEC.Files.Readers.Csv
                      */
                     if (columnsWithAlphanumeric != null && columnsWithAlphanumeric.Contains(i))
                     {
-                        continue /* This should be considered alphanumeric */;
+                        continue; /* This should be considered alphanumeric */
                     }
 
                     double parsedNumeric;
