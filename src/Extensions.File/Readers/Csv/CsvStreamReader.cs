@@ -59,64 +59,50 @@ namespace BRASATEC.Files.Readers.Csv
 
         public string[] ReadRecord()
         {
-            try
+            if (!Reader.Read())
             {
-                if (!Reader.Read())
-                {
-                    return null;
-                }
-
-                var values = new List<string>();
-                for (var i = 0; i < Reader.Context.Parser.Record.Length; i++)
-                {
-                    var s = Reader[i];
-                    if (s != null)
-                    {
-                        values.Add(s);
-                    }
-                    else
-                    {
-                        values.Add(Reader[i].ToString(Locale));
-                    }
-                }
-
-                return values.ToArray();
+                return null;
             }
-            catch
+
+            var values = new List<string>();
+            for (var i = 0; i < Reader.Context.Parser.Record.Length; i++)
             {
-                throw;
+                var s = Reader[i];
+                if (s != null)
+                {
+                    values.Add(s);
+                }
+                else
+                {
+                    values.Add(Reader[i].ToString(Locale));
+                }
             }
+
+            return values.ToArray();
         }
 
         public Dictionary<string, string> ReadRecordAsDictionary(IEqualityComparer<string> keyComparer = null)
         {
-            try
+            if (!Reader.Read())
             {
-                if (!Reader.Read())
-                {
-                    return null;
-                }
-
-                var values = new Dictionary<string, string>(keyComparer);
-                for (var i = 0; i < Reader.Context.Parser.Record.Length; i++)
-                {
-                    var s = Reader[i];
-                    if (s != null)
-                    {
-                        values.Add(ColumnLabels[i], s);
-                    }
-                    else
-                    {
-                        values.Add(ColumnLabels[i], Reader[i].ToString(Locale));
-                    }
-                }
-
-                return values;
+                return null;
             }
-            catch
+
+            var values = new Dictionary<string, string>(keyComparer);
+            for (var i = 0; i < Reader.Context.Parser.Record.Length; i++)
             {
-                throw;
+                var s = Reader[i];
+                if (s != null)
+                {
+                    values.Add(ColumnLabels[i], s);
+                }
+                else
+                {
+                    values.Add(ColumnLabels[i], Reader[i].ToString(Locale));
+                }
             }
+
+            return values;
         }
 
         public void Close()
